@@ -8,6 +8,7 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Threading;
 using Newtonsoft.Json;
+using LauncherBase;
 
 /// <summary>
 /// Collects input until a whole block is available, so the inner transform only ever sees full
@@ -941,9 +942,9 @@ internal sealed class ErrorReportSender
 		string fileName = EncodedStrings.Get(-448944442);
 		// A send happens only when this file exists in the install directory. Otherwise Response
 		// gets the same value as a failed send.
-		if (!File.Exists(string.Format(EncodedStrings.Get(-448944420), AppState.Current.Paths.InstallDirectory, fileName)))
+		if (!File.Exists(string.Format(EncodedStrings.Get(-448944420), AppBase.m_AppData.path, fileName)))
 		{
-			LauncherLog.Write(fileName + EncodedStrings.Get(-448944594), 140);
+			ConsoleDebug.WriteLine(fileName + EncodedStrings.Get(-448944594) + " (140)");
 			this.Response = EncodedStrings.Get(-448944557);
 		}
 		else
@@ -993,7 +994,7 @@ internal sealed class ErrorReportSender
 		}
 		catch (Exception exception)
 		{
-			LauncherLog.Write(116, this.url.GetValue());
+			ConsoleDebug.WriteLine(this.url.GetValue() + " (116)");
 			this.Response = EncodedStrings.Get(-448944557);
 			// Throwing before capturing gives the wrapper a stack trace, with the request address
 			// as its message.
@@ -1003,7 +1004,7 @@ internal sealed class ErrorReportSender
 			}
 			catch (Exception reportException)
 			{
-				ErrorReporter.Capture(reportException);
+				SentryApi.SendException(new AnotherException(0, reportException, null));
 			}
 			// Any failure, including a non-success HTTP status (GetResponse throws WebException
 			// for those), ends the whole process with exit code 0.
@@ -1099,7 +1100,7 @@ internal sealed class FloatValue : ValueBase
 		return this;
 	}
 }
-internal sealed class LauncherConfig
+internal sealed partial class LauncherConfig
 {
 	private LauncherSection launcher;
 
@@ -1433,7 +1434,7 @@ internal sealed class AppSettingsReader
 		}
 		catch (Exception exception)
 		{
-			ErrorReporter.Capture(exception);
+			SentryApi.SendException(new AnotherException(0, exception, null));
 		}
 		return false;
 	}
@@ -1452,7 +1453,7 @@ internal sealed class AppSettingsReader
 		}
 		catch (Exception exception)
 		{
-			ErrorReporter.Capture(exception);
+			SentryApi.SendException(new AnotherException(0, exception, null));
 		}
 		return true;
 	}
@@ -1476,7 +1477,7 @@ internal sealed class AppSettingsReader
 		}
 		catch (Exception exception)
 		{
-			ErrorReporter.Capture(exception);
+			SentryApi.SendException(new AnotherException(0, exception, null));
 		}
 		return EncodedStrings.Get(-448943156);
 	}
@@ -1505,7 +1506,7 @@ internal sealed class AppSettingsReader
 		}
 		catch (Exception exception)
 		{
-			ErrorReporter.Capture(exception);
+			SentryApi.SendException(new AnotherException(0, exception, null));
 		}
 		return EncodedStrings.Get(-448943292);
 	}
