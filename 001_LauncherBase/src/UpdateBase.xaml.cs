@@ -57,12 +57,11 @@ namespace LauncherBase
                 {
                     foreach (ZipArchiveEntry entry in archive.Entries)
                     {
-                        string target = Path.Combine(folder, entry.FullName);
+                        // An entry without a name is a folder.
                         if (entry.Name.Length == 0)
-                        {
-                            Directory.CreateDirectory(target);
                             continue;
-                        }
+                        string target = Path.Combine(folder, entry.FullName);
+                        Directory.CreateDirectory(Path.GetDirectoryName(target));
                         if (File.Exists(target))
                         {
                             File.Delete(target + ".old");
