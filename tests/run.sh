@@ -10,6 +10,8 @@ server=$!
 log=$(mktemp)
 trap 'kill $server; rm -f "$log"' EXIT
 sleep 1
-(cd "$out" && MONO_IOMAP=all mono xunit.console.exe LauncherBase.Tests.dll -noappdomain -parallel none) | tee "$log"
+rc=0
+(cd "$out" && MONO_IOMAP=all mono xunit.console.exe LauncherBase.Tests.dll -noappdomain -parallel none) | tee "$log" || rc=$?
 read -r total errors failed skipped < <(grep -oE 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' "$log" | tr -dc '0-9 \n')
 echo "tests: $((total - failed - skipped)) passed, $((failed + errors)) failed, $skipped skipped"
+exit $rc
