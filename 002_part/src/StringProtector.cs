@@ -29,17 +29,14 @@ internal sealed class InternedEntry
 /// </summary>
 internal sealed class InternedRecord
 {
-	private readonly string value;
-
-	private readonly ProtectedState state;
-
 	public readonly InternedEntry Entry;
 
+	/// <summary>
+	/// The value and the state are those of the entry; only the entry is kept.
+	/// </summary>
 	public InternedRecord(string value, InternedEntry entry, ProtectedState state)
 	{
-		this.value = value;
 		this.Entry = entry;
-		this.state = state;
 	}
 }
 internal sealed class ProtectedState
