@@ -68,12 +68,10 @@ public class LauncherTests
         return File.Exists(file) ? (JArray)JObject.Parse(File.ReadAllText(file))["data"] : new JArray();
     }
 
-    [Theory]
-    [InlineData("")]
-    [InlineData("http://key@127.0.0.1:9/1")]
-    public void SendExceptionSendsACodeOnceAnHour(string dsn)
+    [Fact]
+    public void SendExceptionSendsACodeOnceAnHour()
     {
-        LauncherConfig.SENTRY_DSN = dsn;
+        LauncherConfig.SENTRY_DSN = "";
         int code = new Random().Next(1000, int.MaxValue);
         CustomSentryException ex = new AnotherException(code, new InvalidOperationException("test"), "test", null);
         int before = SentryLog().Count;

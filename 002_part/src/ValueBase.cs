@@ -50,7 +50,10 @@ internal abstract class ValueBase
 		return (ValueBase)this.MemberwiseClone();
 	}
 
-	public abstract ValueBase CopyFrom(ValueBase other);
+	public virtual ValueBase CopyFrom(ValueBase other)
+	{
+		throw new NotSupportedException();
+	}
 }
 internal abstract class NodeBase : ValueBase
 {
@@ -77,20 +80,6 @@ internal sealed class ShortValue : ValueBase
 	{
 		this.shortValue = value;
 	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 8)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((ShortValue)other).Value());
-		return this;
-	}
 }
 internal sealed class ULongValue : ValueBase
 {
@@ -109,20 +98,6 @@ internal sealed class ULongValue : ValueBase
 	public void Value(ulong value)
 	{
 		this.ulongValue = value;
-	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 25)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((ULongValue)other).Value());
-		return this;
 	}
 }
 internal sealed class DoubleValue : ValueBase
@@ -143,20 +118,6 @@ internal sealed class DoubleValue : ValueBase
 	{
 		this.doubleValue = value;
 	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 11)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((DoubleValue)other).Value());
-		return this;
-	}
 }
 internal sealed class LongValue : ValueBase
 {
@@ -175,20 +136,6 @@ internal sealed class LongValue : ValueBase
 	public void Value(long value)
 	{
 		this.longValue = value;
-	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 22)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((LongValue)other).Value());
-		return this;
 	}
 }
 internal sealed class ByteValue : ValueBase
@@ -209,20 +156,6 @@ internal sealed class ByteValue : ValueBase
 	{
 		this.byteValue = value;
 	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 7)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((ByteValue)other).Value());
-		return this;
-	}
 }
 internal sealed class SByteValue : ValueBase
 {
@@ -241,20 +174,6 @@ internal sealed class SByteValue : ValueBase
 	public void Value(sbyte value)
 	{
 		this.sbyteValue = value;
-	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 12)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((SByteValue)other).Value());
-		return this;
 	}
 }
 internal sealed class UIntValue : ValueBase
@@ -275,20 +194,6 @@ internal sealed class UIntValue : ValueBase
 	{
 		this.uintValue = value;
 	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 15)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((UIntValue)other).Value());
-		return this;
-	}
 }
 internal sealed class BoolValue : ValueBase
 {
@@ -307,20 +212,6 @@ internal sealed class BoolValue : ValueBase
 	public void Value(bool value)
 	{
 		this.boolValue = value;
-	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 10)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((BoolValue)other).Value());
-		return this;
 	}
 }
 internal sealed class DecimalValue : ValueBase
@@ -341,20 +232,6 @@ internal sealed class DecimalValue : ValueBase
 	{
 		this.decimalValue = value;
 	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 26)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((DecimalValue)other).Value());
-		return this;
-	}
 }
 internal sealed class CharValue : ValueBase
 {
@@ -373,20 +250,6 @@ internal sealed class CharValue : ValueBase
 	public void Value(char value)
 	{
 		this.charValue = value;
-	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 9)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((CharValue)other).Value());
-		return this;
 	}
 }
 internal sealed class IntPtrValue : ValueBase
@@ -407,20 +270,6 @@ internal sealed class IntPtrValue : ValueBase
 	{
 		this.intPtrValue = value;
 	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 2)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((IntPtrValue)other).Value());
-		return this;
-	}
 }
 internal sealed class UIntPtrValue : ValueBase
 {
@@ -439,19 +288,5 @@ internal sealed class UIntPtrValue : ValueBase
 	public void Value(UIntPtr value)
 	{
 		this.uintPtrValue = value;
-	}
-
-	/// <summary>
-	/// Only the same kind is copied; other kinds are refused.
-	/// </summary>
-	public override ValueBase CopyFrom(ValueBase other)
-	{
-		this.SetFlags(other.Flags());
-		if (other.Kind() != 21)
-		{
-			throw new ArgumentOutOfRangeException();
-		}
-		this.Value(((UIntPtrValue)other).Value());
-		return this;
 	}
 }
