@@ -252,7 +252,6 @@ namespace LauncherBase
             {
                 if(StartGameRun(index))
                 {
-                    gameData.run[index] = _RUN.running;
                     LauncherConfig.PostMessage((IntPtr)LauncherConfig.HWND_BROADCAST, LauncherConfig.message_updateUI, 0, 0);
                 }
             }
@@ -306,7 +305,10 @@ namespace LauncherBase
                         RedirectStandardOutput = false,
                         UseShellExecute = false
                     });
-                    
+                    // Marked running before Exited is watched, so a game that exits at once
+                    // still leaves its slot ready.
+                    gameData.run[runIndex] = _RUN.running;
+
                     // Without this, Exited is never raised and the slot would stay running.
                     gameRun.EnableRaisingEvents = true;
 
@@ -396,12 +398,17 @@ namespace LauncherBase
                                 // across iterations, so a lambda capturing i would see its final
                                 // value.
                                 int runIndex = i;
-                                gameData.run[runIndex] = _RUN.running;
-                                p.EnableRaisingEvents = true;
-                                p.Exited += (object sender, EventArgs e) =>
+                                // A slot already running has its Exited watched, so each scan
+                                // does not add another.
+                                if (gameData.run[runIndex] != _RUN.running)
                                 {
-                                    _game_Exited(runIndex);
-                                };
+                                    gameData.run[runIndex] = _RUN.running;
+                                    p.EnableRaisingEvents = true;
+                                    p.Exited += (object sender, EventArgs e) =>
+                                    {
+                                        _game_Exited(runIndex);
+                                    };
+                                }
 
                                 isGameRun = true;
                             }
@@ -449,28 +456,30 @@ namespace LauncherBase
 
         public void ProcessKill()
         {
-            try
+            // Each process has its own try, so one that fails does not keep the rest from being
+            // killed.
+            foreach (Process p in Process.GetProcesses())
             {
-                foreach (Process p in Process.GetProcesses())
+                try
                 {
                     if (p.ProcessName.Equals(LauncherConfig.ENGINE_PROCESS_NAME))
                     {
                         // Only engine processes whose image path contains the game folder are
                         // killed, so engine processes from other folders are left running.
-                        if(GetMainModuleFileName(p).Contains(gameData.path))
+                        if(GetMainModuleFileName(p)?.Contains(gameData.path) == true)
                             p.Kill();
                     }
                 }
-            }
-            catch(Exception e)
-            {
-                // InvalidOperationException, such as a process that exited during the scan, is not
-                // reported.
-                if (!e.GetType().Name.Equals("InvalidOperationException"))
+                catch(Exception e)
                 {
-                    Dictionary<string, string> extraOption = new Dictionary<string, string>();
-                    extraOption.Add("where", "IsGameRun");
-                    SentryApi.SendException(new AnotherException(2, e, extraOption));
+                    // InvalidOperationException, such as a process that exited during the scan,
+                    // is not reported.
+                    if (!e.GetType().Name.Equals("InvalidOperationException"))
+                    {
+                        Dictionary<string, string> extraOption = new Dictionary<string, string>();
+                        extraOption.Add("where", "IsGameRun");
+                        SentryApi.SendException(new AnotherException(2, e, extraOption));
+                    }
                 }
             }
         }
