@@ -13,7 +13,4 @@ internal abstract class RecordBase
 }
 internal sealed class RecordGroup : RecordBase
 {
-	public RecordGroup()
-	{
-	}
 }

@@ -14,11 +14,11 @@ internal abstract class TransformBase
 
 	public abstract int GetBlockSize();
 
-	public abstract int PaddedLength(int length);
+	public abstract int WholeBlockLength(int length);
 
 	public abstract int CountWithPending(int length);
 
-	public abstract byte[] TransformAndFlush(byte[] input, int offset, int length);
+	public abstract byte[] Transform(byte[] input, int offset, int length);
 
 	public abstract int TransformInto(byte[] input, int inputOffset, int length, byte[] output, int outputOffset);
 
@@ -155,10 +155,6 @@ internal sealed class AesBlockTransform : BlockTransform
 internal sealed class HmacDigest
 {
 	private HMACSHA256 hmac;
-
-	public HmacDigest()
-	{
-	}
 
 	public void Init(byte[] key)
 	{

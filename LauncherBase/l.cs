@@ -20,7 +20,7 @@ internal class BlockBufferTransform : TransformBase
 
 	internal int bufferedCount;
 
-	internal bool isFinalBlock;
+	internal bool forward;
 
 	internal BlockTransform innerTransform;
 
@@ -49,7 +49,7 @@ internal class BlockBufferTransform : TransformBase
 
 	public override void BeginTransform(bool forward, TransformParameters parameters)
 	{
-		this.isFinalBlock = forward;
+		this.forward = forward;
 		// Clears bytes left over from an earlier run before the inner transform is set up for the
 		// new direction.
 		this.Reset();
@@ -61,7 +61,7 @@ internal class BlockBufferTransform : TransformBase
 		return this.innerTransform.GetBlockSize();
 	}
 
-	public override int PaddedLength(int length)
+	public override int WholeBlockLength(int length)
 	{
 		// Rounds down to whole blocks, counting bytes already buffered. For example, block size 16
 		// with 5 buffered plus 30 new gives 35 total, remainder 3, so 32 bytes are produced.
@@ -75,7 +75,7 @@ internal class BlockBufferTransform : TransformBase
 		return length + this.bufferedCount;
 	}
 
-	public override byte[] TransformAndFlush(byte[] input, int offset, int length)
+	public override byte[] Transform(byte[] input, int offset, int length)
 	{
 		if (input == null)
 		{
@@ -85,10 +85,10 @@ internal class BlockBufferTransform : TransformBase
 		{
 			return null;
 		}
-		int outputLength = this.PaddedLength(length);
+		int outputLength = this.WholeBlockLength(length);
 		// A null output is passed only when the pending total stays under one block. In that case
 		// TransformInto writes no block and never touches the array.
-		byte[] output = ((outputLength <= 0) ? null : new byte[outputLength]);
+		byte[] output = outputLength <= 0 ? null : new byte[outputLength];
 		int written = this.TransformInto(input, offset, length, output, 0);
 		if (outputLength > 0 && written < outputLength)
 		{
@@ -110,7 +110,7 @@ internal class BlockBufferTransform : TransformBase
 			return 0;
 		}
 		int blockSize = this.GetBlockSize();
-		int outputLength = this.PaddedLength(length);
+		int outputLength = this.WholeBlockLength(length);
 		// Output capacity is checked before any state changes, so a too-small output array leaves
 		// the buffer untouched.
 		if (outputLength > 0 && outputOffset + outputLength > output.Length)
@@ -178,7 +178,7 @@ internal class BlockBufferTransform : TransformBase
 		if (size > 0)
 		{
 			output = new byte[size];
-			int written = ((length <= 0) ? 0 : this.TransformInto(input, offset, length, output, 0));
+			int written = length <= 0 ? 0 : this.TransformInto(input, offset, length, output, 0);
 			// Output from whole blocks comes first, and the transformed leftover bytes are
 			// appended after it.
 			written += this.CopyPending(output, written);
@@ -329,10 +329,6 @@ internal sealed class RecordCounters
 
 	private uint secondLength;
 
-	public RecordCounters()
-	{
-	}
-
 	public int FirstIndex()
 	{
 		return this.firstIndex;
@@ -431,9 +427,8 @@ internal sealed class XorChainTransform : BlockTransform
 		this.encrypting = forEncryption;
 		// The IV is optional. Without an IV wrapper, the IV from an earlier Initialize is kept, or
 		// all zeros after construction. A supplied IV must be exactly one block long.
-		if (parameters is IvTransformParameters)
+		if (parameters is IvTransformParameters ivParameters)
 		{
-			IvTransformParameters ivParameters = (IvTransformParameters)parameters;
 			byte[] iv = ivParameters.GetIV();
 			if (iv.Length != this.blockSize)
 			{
@@ -555,9 +550,8 @@ internal struct TaggedValue
 
 	public override bool Equals(object obj)
 	{
-		if (obj is TaggedValue)
+		if (obj is TaggedValue other)
 		{
-			TaggedValue other = (TaggedValue)obj;
 			return this.IsEqualTo(other);
 		}
 		return false;
@@ -602,10 +596,6 @@ internal sealed class FileEntry : RecordBase
 	private int startIndex = -1;
 
 	private int endIndex = -1;
-
-	public FileEntry()
-	{
-	}
 }
 internal sealed class IterativeKeyDerivation : DeriveBytes
 {
@@ -668,13 +658,12 @@ internal sealed class IterativeKeyDerivation : DeriveBytes
 
 	public override byte[] GetBytes(int count)
 	{
-		byte[] result;
 		int digestSize = this.mac.GetMacSize();
 		// Ceiling division. For example, count 40 with a 32-byte MAC gives 2 blocks (64 bytes),
 		// trimmed to 40 below. A count of 0 returns an empty array.
 		int blockCount = (count + digestSize - 1) / digestSize;
 		byte[] counter = new byte[4];
-		result = new byte[blockCount * digestSize];
+		byte[] result = new byte[blockCount * digestSize];
 		int offset = 0;
 		this.mac.Init(this.password);
 		for (int block = 1; block <= blockCount; block++)
@@ -714,10 +703,6 @@ internal sealed class ItemDescriptor : RecordBase
 	private string label;
 
 	private bool isEnabled;
-
-	public ItemDescriptor()
-	{
-	}
 
 	public RecordGroup Owner()
 	{
@@ -763,10 +748,6 @@ internal sealed class StatusInfo
 
 	private bool isActive;
 
-	public StatusInfo()
-	{
-	}
-
 	public int Count()
 	{
 		return this.count;
@@ -792,7 +773,7 @@ internal static class Ascii85Decoder
 	/// <summary>
 	/// Place values 85^4 down to 85^0 for the five digits of a group.
 	/// </summary>
-	private static readonly uint[] Powers = new uint[5] { 52200625u, 614125u, 7225u, 85u, 1u };
+	private static readonly uint[] Powers = new uint[] { 52200625u, 614125u, 7225u, 85u, 1u };
 
 	public static byte[] Decode(string encoded)
 	{
@@ -805,8 +786,7 @@ internal static class Ascii85Decoder
 		using MemoryStream memoryStream = new MemoryStream(encoded.Length * 4 / 5);
 		int count = 0;
 		uint value = 0u;
-		string text = encoded;
-		foreach (char c in text)
+		foreach (char c in encoded)
 		{
 			// 'z' stands for four zero bytes and is accepted only at a group boundary. value is 0
 			// there because it is reset after each group.
@@ -932,7 +912,7 @@ internal sealed class ErrorReportSender
 		while (current != expected);
 	}
 
-	public Dictionary<string, string> Headers()
+	public Dictionary<string, string> Parameters()
 	{
 		return this.parameters;
 	}
@@ -959,17 +939,14 @@ internal sealed class ErrorReportSender
 		{
 			// The query is built inside the url field itself. After a send, the field holds the
 			// full request address, not the base address.
-			string address = this.url.GetValue() + EncodedStrings.Get(-448944552);
-			this.url.SetValue(address);
-			foreach (KeyValuePair<string, string> item in this.Headers())
+			this.url.SetValue(this.url.GetValue() + EncodedStrings.Get(-448944552));
+			foreach (KeyValuePair<string, string> item in this.Parameters())
 			{
-				string extended = this.url.GetValue() + string.Format(EncodedStrings.Get(-448944736), item.Key, item.Value);
-				this.url.SetValue(extended);
+				this.url.SetValue(this.url.GetValue() + string.Format(EncodedStrings.Get(-448944736), item.Key, item.Value));
 			}
 			// Drops the last character of the built address, whatever the loop or suffix left
 			// there.
-			string text = this.url.GetValue().Remove(this.url.GetValue().Length - 1);
-			this.url.SetValue(text);
+			this.url.SetValue(this.url.GetValue().Remove(this.url.GetValue().Length - 1));
 			this.request = (HttpWebRequest)WebRequest.Create(this.url.GetValue());
 			string value = EncodedStrings.Get(-448944717) + AppSettingsReader.GetClientTag() + EncodedStrings.Get(-448944707);
 			this.request.Headers.Add(EncodedStrings.Get(-448944757), value);
@@ -985,7 +962,7 @@ internal sealed class ErrorReportSender
 			{
 				if (httpWebResponse != null)
 				{
-					((IDisposable)httpWebResponse).Dispose();
+					httpWebResponse.Dispose();
 				}
 			}
 			// Handlers run only after a successful read. The failure path exits the process, so
@@ -1062,31 +1039,31 @@ internal sealed class FloatValue : ValueBase
 		case 25:
 			// Wide integers and double may lose precision. For example, int 16777217 becomes
 			// 16777216f.
-			this.Value((float)((ULongValue)other).Value());
+			this.Value(((ULongValue)other).Value());
 			break;
 		case 8:
-			this.Value((float)((ShortValue)other).Value());
+			this.Value(((ShortValue)other).Value());
 			break;
 		case 20:
-			this.Value((float)((IntValue)other).Value());
+			this.Value(((IntValue)other).Value());
 			break;
 		case 11:
 			this.Value((float)((DoubleValue)other).Value());
 			break;
 		case 22:
-			this.Value((float)((LongValue)other).Value());
+			this.Value(((LongValue)other).Value());
 			break;
 		case 14:
-			this.Value((float)((UShortValue)other).Value());
+			this.Value(((UShortValue)other).Value());
 			break;
 		case 7:
-			this.Value((float)((ByteValue)other).Value());
+			this.Value(((ByteValue)other).Value());
 			break;
 		case 12:
-			this.Value((float)((SByteValue)other).Value());
+			this.Value(((SByteValue)other).Value());
 			break;
 		case 15:
-			this.Value((float)((UIntValue)other).Value());
+			this.Value(((UIntValue)other).Value());
 			break;
 		case 10:
 			this.Value(Convert.ToSingle(((BoolValue)other).Value()));
@@ -1105,10 +1082,6 @@ internal sealed partial class LauncherConfig
 	private LauncherSection launcher;
 
 	private GameSection game;
-
-	public LauncherConfig()
-	{
-	}
 
 	/// <summary>
 	/// A section missing from the JSON leaves its property null.
@@ -1220,13 +1193,13 @@ internal sealed class IntValue : ValueBase
 		{
 		case 9:
 			// Convert.ToByte throws OverflowException for characters above 255.
-			this.Value((int)Convert.ToByte(((CharValue)other).Value()));
+			this.Value(Convert.ToByte(((CharValue)other).Value()));
 			break;
 		case 25:
 			this.Value((int)((ULongValue)other).Value());
 			break;
 		case 8:
-			this.Value((int)((ShortValue)other).Value());
+			this.Value(((ShortValue)other).Value());
 			break;
 		case 20:
 			this.Value(((IntValue)other).Value());
@@ -1235,7 +1208,7 @@ internal sealed class IntValue : ValueBase
 			this.Value((int)((LongValue)other).Value());
 			break;
 		case 14:
-			this.Value((int)((UShortValue)other).Value());
+			this.Value(((UShortValue)other).Value());
 			break;
 		case 11:
 			// Convert rounds to nearest, with ties to even, and throws on overflow (2.7 gives 3,
@@ -1262,10 +1235,10 @@ internal sealed class IntValue : ValueBase
 			this.Value((int)((UIntValue)other).Value());
 			break;
 		case 12:
-			this.Value((int)((SByteValue)other).Value());
+			this.Value(((SByteValue)other).Value());
 			break;
 		case 7:
-			this.Value((int)((ByteValue)other).Value());
+			this.Value(((ByteValue)other).Value());
 			break;
 		default:
 			throw new ArgumentOutOfRangeException();
@@ -1417,10 +1390,6 @@ internal struct InternedString
 }
 internal sealed class AppSettingsReader
 {
-	public AppSettingsReader()
-	{
-	}
-
 	public static bool IsDevelopment()
 	{
 		try
@@ -1589,7 +1558,7 @@ internal sealed class UShortValue : ValueBase
 		switch (other.Kind())
 		{
 		case 9:
-			this.Value((ushort)Convert.ToByte(((CharValue)other).Value()));
+			this.Value(Convert.ToByte(((CharValue)other).Value()));
 			break;
 		case 25:
 			this.Value((ushort)((ULongValue)other).Value());
@@ -1607,7 +1576,7 @@ internal sealed class UShortValue : ValueBase
 			this.Value(((UShortValue)other).Value());
 			break;
 		case 7:
-			this.Value((ushort)((ByteValue)other).Value());
+			this.Value(((ByteValue)other).Value());
 			break;
 		case 11:
 			this.Value((ushort)((DoubleValue)other).Value());

@@ -35,8 +35,8 @@ public class Part002Tests
         }
 
         BlockBufferTransform encrypt = Cbc(true, key, iv);
-        byte[] first = encrypt.TransformAndFlush(plain, 0, 5);
-        byte[] second = encrypt.TransformAndFlush(plain, 5, 30);
+        byte[] first = encrypt.Transform(plain, 0, 5);
+        byte[] second = encrypt.Transform(plain, 5, 30);
         byte[] last = encrypt.FinalTransform(plain, 35, 13);
         Assert.Null(first);
         Assert.Equal(32, second.Length);
@@ -45,7 +45,7 @@ public class Part002Tests
         Assert.Equal(plain, Cbc(false, key, iv).FinalTransform(expected, 0, expected.Length));
 
         BlockBufferTransform partial = Cbc(true, key, iv);
-        partial.TransformAndFlush(plain, 0, 20);
+        partial.Transform(plain, 0, 20);
         Assert.Throws<TransformDataException>(() => partial.FinalTransform());
         Assert.Equal(0, partial.CountWithPending(0));
     }
