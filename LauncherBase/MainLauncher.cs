@@ -27,7 +27,7 @@ namespace LauncherBase
         [System.Reflection.Obfuscation(Exclude = false, Feature = "virtualization")]
         private static MainLauncher _instance;
         public static GameData gameData;
-        private APIManager apiManger;
+        private APIManager apiManager;
         
         [DllImport("kernel32", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
         private static extern bool FreeLibrary(IntPtr hModule);
@@ -91,8 +91,7 @@ namespace LauncherBase
             // The path is reset to the entry assembly folder without a trailing separator, which
             // the "client" path built in GetInstallInfo relies on.
             var location = Assembly.GetEntryAssembly().Location;
-           AppBase.m_AppData.path = Path.GetDirectoryName(location);
-            var executableFolder = AppBase.m_AppData.path;
+            AppBase.m_AppData.path = Path.GetDirectoryName(location);
 
             // Config 파일 읽기
             LauncherConfig.ReadConfig();
@@ -104,8 +103,8 @@ namespace LauncherBase
             // AppBase 초기화
             AppBase.AppInit();
 
-            // API Manger 생성 
-            apiManger = new APIManager();
+            // API Manager 생성 
+            apiManager = new APIManager();
             // Host API 조회
             GetHostAPI();
             // 1. 런처 버전 체크
@@ -193,8 +192,7 @@ namespace LauncherBase
                     // curVersion unchanged.
                     while (reader.Peek() >= 0)
                     {
-                        String tempStr = reader.ReadLine().ToString();
-                        gameData.curVersion = tempStr.Trim();
+                        gameData.curVersion = reader.ReadLine().Trim();
                     }
                     reader.Close();
                 }
@@ -230,8 +228,7 @@ namespace LauncherBase
                 StreamReader reader = new StreamReader(gameData.path + LauncherConfig.VERSION_PATH);
                 while (reader.Peek() >= 0)
                 {
-                    String tempStr = reader.ReadLine().ToString();
-                    gameData.curVersion = tempStr.Trim();
+                    gameData.curVersion = reader.ReadLine().Trim();
                 }
                 reader.Close();
             }
@@ -257,7 +254,7 @@ namespace LauncherBase
             }
             catch (Exception e)
             {
-                SentryApi.SendException(new AnotherException(0, e, "StartGameRun", (Dictionary<string, string>)null));
+                SentryApi.SendException(new AnotherException(0, e, "StartGameRun", null));
             }
         }
 
@@ -345,19 +342,19 @@ namespace LauncherBase
 
         public void GetHostAPI()
         {
-            apiManger.GetHostAPI();
+            apiManager.GetHostAPI();
         }
         public void CheckLauncherVersion()
         {
-            apiManger.CheckLauncherVersion();
+            apiManager.CheckLauncherVersion();
         }
         public void OnlyCheckLauncherVersion()
         {
-            apiManger.OnlyCheckLauncherVersion();
+            apiManager.OnlyCheckLauncherVersion();
         }
         public void GetGameVersionApi()
         {
-            apiManger.GetGameVersionApi();
+            apiManager.GetGameVersionApi();
         }
 
         private void SetScanTimer()
@@ -499,7 +496,7 @@ namespace LauncherBase
             }
             catch(Exception e)
             {
-                SentryApi.SendException(new AnotherException(0, e, (string)null, (Dictionary<string, string>)null));
+                SentryApi.SendException(new AnotherException(0, e, null, null));
             }
         }
 
@@ -543,7 +540,7 @@ namespace LauncherBase
 
         public void RestartLauncher()
         {
-            ProcessStartInfo Info = new ProcessStartInfo(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
+            ProcessStartInfo Info = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName);
             Info.CreateNoWindow = true;
             Info.UseShellExecute = false;
             try
